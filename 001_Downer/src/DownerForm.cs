@@ -18,18 +18,18 @@ namespace Downer
         /// </summary>
         private static string[] neteasyser =
 {
-    @"http://m2.music.126.net/",
+    Properties.Settings.Default.neteasyser,
 };
 
 
         private static string[] Vsing =
 {
-	@"http://data.5sing.kgimg.com/",
+	Properties.Settings.Default.Vsing,
 };
 
         private static string[] Xiami =
 {
-    @"http://m5.file.xiami.com/",
+    Properties.Settings.Default.Xiami,
 };
         NetCut.NetCut _NetCut = new NetCut.NetCut();
 
@@ -57,7 +57,7 @@ namespace Downer
          /// The first entry is used directly for the qqmusic mode; that mode never fills
          /// now_servers, so a failed request goes straight to the error log.
          /// </summary>
-         string[] QQser = new string[] { "http://175.6.9.79/abcd1234//C200" ,
+         string[] QQser = new string[] { Properties.Settings.Default.QQser ,
                                         "http://cc.stream.qqmusic.qq.com/C200",
                                     };
         string qqmusicfkey = ".m4a?vkey=YOUR_VKEY&guid=8098422680&fromtag=0";
@@ -144,7 +144,7 @@ namespace Downer
             }
             catch (Exception e1)
             {
-                logHelper.WirteLog(e1.Source + "\n" + e1.Message);
+                LogHelper.WirteLog(e1.Source + "\n" + e1.Message);
                 return;
             }
 

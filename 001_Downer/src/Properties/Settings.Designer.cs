@@ -11,5 +11,41 @@ namespace Downer.Properties
                 return defaultInstance;
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://175.6.9.79/abcd1234//C200")]
+        public string QQser {
+            get {
+                return ((string)(this["QQser"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://m2.music.126.net/")]
+        public string neteasyser {
+            get {
+                return ((string)(this["neteasyser"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://m5.file.xiami.com/")]
+        public string Xiami {
+            get {
+                return ((string)(this["Xiami"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://data.5sing.kgimg.com/")]
+        public string Vsing {
+            get {
+                return ((string)(this["Vsing"]));
+            }
+        }
     }
 }
