@@ -1,7 +1,9 @@
 // Stand-in server for what the program reaches on the internet and cannot reach here: the music
-// sites (pages and audio files that Downer fetches). It listens on loopback only, on the port given
-// on its command line, and answers from its data folder (data/ beside the exe).
+// sites (pages and audio files that Downer fetches) and the live site (room API over HTTP, comment
+// server over TCP on the next port). It listens on loopback only, on the port given on its command
+// line, and answers from its data folder (data/ beside the exe) and from what it is sent.
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -19,7 +21,8 @@ namespace StandIn
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
-            Console.WriteLine("stand-in listening on http://127.0.0.1:" + port + "/");
+            LiveRoom.StartDanmuServer(port + 1);
+            Console.WriteLine("stand-in listening on http://127.0.0.1:" + port + "/, comment server on port " + (port + 1));
             while (true)
             {
                 HttpListenerContext ctx = listener.GetContext();
@@ -32,7 +35,7 @@ namespace StandIn
             try
             {
                 string path = ctx.Request.Url.AbsolutePath;
-                if (!MusicSite.Handle(ctx, path))
+                if (!MusicSite.Handle(ctx, path) && !LiveRoom.Handle(ctx, path))
                     Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
             }
             catch (Exception ex)
@@ -49,6 +52,35 @@ namespace StandIn
             ctx.Response.ContentLength64 = body.Length;
             ctx.Response.OutputStream.Write(body, 0, body.Length);
             ctx.Response.Close();
+        }
+
+        /// <summary>
+        /// The fields of a form POST (application/x-www-form-urlencoded, UTF-8).
+        /// </summary>
+        public static NameValueCollection Form(HttpListenerContext ctx)
+        {
+            using (StreamReader reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+            {
+                return System.Web.HttpUtility.ParseQueryString(reader.ReadToEnd(), Encoding.UTF8);
+            }
+        }
+
+        /// <summary>
+        /// Text escaped for a JSON string.
+        /// </summary>
+        public static string Json(string text)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in text ?? "")
+            {
+                if (c == '"' || c == '\\')
+                    sb.Append('\\').Append(c);
+                else if (c < ' ')
+                    sb.AppendFormat("\\u{0:x4}", (int)c);
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
 
         public static void Reply(HttpListenerContext ctx, string type, string text)
