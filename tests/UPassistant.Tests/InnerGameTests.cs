@@ -1,3 +1,7 @@
+using System;
+using System.IO.MemoryMappedFiles;
+using System.Text;
+using InnerGame;
 using InnerGame.Model;
 using Xunit;
 
@@ -28,6 +32,38 @@ namespace UPassistant.Tests
         public void Execute_of_no_rows_is_empty()
         {
             Assert.Equal("", new DefaultFormater().execute(new string[0]));
+        }
+
+        /// <summary>
+        /// The text in the named memory, read from a second opening as the overlay reads it.
+        /// </summary>
+        private static string Read(string name)
+        {
+            using (MemoryMappedFile reader = MemoryMappedFile.OpenExisting(name))
+            using (MemoryMappedViewAccessor view = reader.CreateViewAccessor(0, 2048))
+            {
+                byte[] all = new byte[2048];
+                view.ReadArray(0, all, 0, all.Length);
+                return Encoding.UTF8.GetString(all, 0, Array.IndexOf(all, (byte)0));
+            }
+        }
+
+        [Fact]
+        public void ShareMem_holds_the_formatted_lines_until_replaced_or_cleared()
+        {
+            string name = "UPassistantTest" + Guid.NewGuid().ToString("N");
+            ShareMem mem = new ShareMem();
+            mem.Init(name, 2048);
+            Assert.True(mem.isStarted);
+
+            mem.writeLines(new DefaultFormater(), new[] { "【人数：888】", "小明:主播好", "小红:赠送 辣条 x3" });
+            Assert.Equal(new DefaultFormater().execute(new[] { "【人数：888】", "小明:主播好", "小红:赠送 辣条 x3" }), Read(name));
+
+            mem.writeLines(new DefaultFormater(), new[] { "短" });
+            Assert.Equal(new DefaultFormater().execute(new[] { "短" }), Read(name));
+
+            mem.clearLines();
+            Assert.Equal("", Read(name));
         }
     }
 }
