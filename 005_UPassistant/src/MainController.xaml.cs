@@ -482,7 +482,7 @@ namespace UPassistant
             // Sizes are written as doubles, and InitializeUI falls back to defaults for any value
             // that is not a whole number.
             conf.WriteIniKeys("user", "form_h", this.Height.ToString(), ThisPath + "conf.ini");
-            conf.WriteIniKeys("user", "LastTimeUserGotDMCount", item: App.dmCount.ToString(), path: ThisPath + "conf.ini");
+            conf.WriteIniKeys("user", "LastTimeUserGotDMCount", App.dmCount.ToString(), ThisPath + "conf.ini");
 
             App.RQM.songCacheStu.Clear();
             App.RQM.WriteList();
@@ -1037,11 +1037,11 @@ namespace UPassistant
         {
             if (vsing_music.IsChecked == null)
             {
-                App.RQM.Use_5sing_eg = false;
+                App.RQM.Use_5sing_sw_eg = false;
             }
             else
             {
-                App.RQM.Use_5sing_eg = (bool)vsing_music.IsChecked;
+                App.RQM.Use_5sing_sw_eg = (bool)vsing_music.IsChecked;
             }
         }
 
@@ -1049,11 +1049,11 @@ namespace UPassistant
         {
             if (vsing_music.IsChecked == null)
             {
-                App.RQM.Use_5sing_eg = false;
+                App.RQM.Use_5sing_sw_eg = false;
             }
             else
             {
-                App.RQM.Use_5sing_eg = (bool)vsing_music.IsChecked;
+                App.RQM.Use_5sing_sw_eg = (bool)vsing_music.IsChecked;
             }
         }
 

@@ -80,7 +80,7 @@ namespace UPassistant
                         if (arr[0] == "True" && arr[1] == "1")
                         {
                             IniHelper.WriteIniKeys("user", "accessid", accessid, CurrentPath + "\\conf.ini");
-                            App.IsLogin = true;
+                            App.isLogin = true;
                             App.DoMC.Show();
                             this.Close();
                         }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using log4net;
 using log4net.Appender;
 using log4net.Config;
@@ -11,11 +12,13 @@ public static class LogHelper
 {
     private static readonly ILog logger;
 
+    private static readonly string logFile = AppDomain.CurrentDomain.BaseDirectory + "log/log.txt";
+
     static LogHelper()
     {
         FileAppender appender = new FileAppender
         {
-            File = AppDomain.CurrentDomain.BaseDirectory + "log/log.txt",
+            File = logFile,
             AppendToFile = true,
             Layout = new PatternLayout("%date [%thread] %-5level - %message%newline%exception")
         };
@@ -30,5 +33,39 @@ public static class LogHelper
     public static void WirteLog(string msg)
     {
         logger.Info(msg);
+    }
+
+    /// <summary>
+    /// 写日志 with the exception
+    /// </summary>
+    public static void WirteLog(string msg, Exception ex)
+    {
+        logger.Error(msg, ex);
+    }
+
+    public static ILog getLogger()
+    {
+        return logger;
+    }
+
+    /// <summary>
+    /// 诊断上次是否正常退出: true when the last start or exit line of the log is the normal exit
+    /// ("正常退出"), or there is no log yet.
+    /// </summary>
+    public static bool diagnoseIsShutdownNormally()
+    {
+        if (!File.Exists(logFile))
+            return true;
+        string last = null;
+        using (StreamReader reader = new StreamReader(new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+        {
+            string line;
+            while ((line = reader.ReadLine()) != null)
+            {
+                if (line.EndsWith(" - 正常启动") || line.EndsWith(" - 正常退出"))
+                    last = line;
+            }
+        }
+        return last == null || last.EndsWith(" - 正常退出");
     }
 }

@@ -28,7 +28,7 @@ namespace UPassistant.Models
             App.engc.IsAutoCalcScreenClearTimes = ReadIniKeys("user", "IsAutoCalcScreenClearTimes", path + "conf.ini") == "1" ? true : false;
             try
             {
-                App.engc.LastTimeUserGotDMCount = int.Parse(ReadIniKeys("user", "accessid", path + "conf.ini"));
+                App.engc.LastTimeUserGotDMCount = int.Parse(ReadIniKeys("user", "LastTimeUserGotDMCount", path + "conf.ini"));
             }
             catch (Exception)
             {

@@ -3,7 +3,6 @@ using NAudio.Wave.SampleProviders;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;
-using Netios;
 using log4net;
 using System.Windows;
 using System.Drawing;

@@ -1,6 +1,6 @@
 using log4net;
 using mshtml;
-using Netios;
+using UPassistant.Fade;
 using System;
 using System.Text;
 using System.Threading.Tasks;
@@ -136,7 +136,7 @@ namespace UPassistant.UI
         /// </summary>
         private void loginBtn_Click(object sender, RoutedEventArgs e)
         {
-            NetHTTP http = new NetHTTP();                        // 创建NetHTTP类型变量,该类封装了特定HTTP的操作  
+            BrowserEyes http = new BrowserEyes();                        // 创建BrowserEyes类型变量,该类封装了特定HTTP的操作  
             string data = $"username={Uri.EscapeDataString(userName.Text)}&password={Uri.EscapeDataString(userPassword.Password)}";
             string response = http.pub_doPOST($"{SELVOTIA_API_URL}/do_soft_login.html", data, Encoding.UTF8);
 
