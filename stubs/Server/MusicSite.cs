@@ -1,6 +1,8 @@
 // Stand-in for the music sites: a page per song and mode that refers to the song's audio file, the
-// audio files, and the direct audio path of the qqmusic mode. Songs are the lines "mid|name|artist"
-// of data/songs.txt; audio is data/audio/<mid>.mp3.
+// audio files, and the direct audio path of the qqmusic mode; and the music search service
+// (/musicapi/search?engine=&name=, /musicapi/lyric?mid=). Songs are the lines
+// "mid|name|artist|engines" of data/songs.txt; audio is data/audio/<mid>.mp3, lyrics
+// data/lrc/<mid>.lrc.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +16,7 @@ namespace StandIn
         public struct Song
         {
             public string mid, name, artist;
+            public string[] engines;
         }
 
         public static List<Song> Songs()
@@ -23,13 +26,40 @@ namespace StandIn
             {
                 string[] f = line.Split('|');
                 if (f.Length >= 3)
-                    songs.Add(new Song { mid = f[0], name = f[1], artist = f[2] });
+                    songs.Add(new Song { mid = f[0], name = f[1], artist = f[2], engines = f.Length > 3 ? f[3].Split(',') : new string[0] });
             }
             return songs;
         }
 
+        /// <summary>
+        /// The Downer mode of the songs each search engine finds.
+        /// </summary>
+        static readonly Dictionary<string, string> modes = new Dictionary<string, string>
+        {
+            { "163", "163music" }, { "kuwo", "qqmusic" }, { "xiami", "xiamimusic" }, { "5sing", "5sing" }
+        };
+
         public static bool Handle(HttpListenerContext ctx, string path)
         {
+            if (path == "/musicapi/search")
+            {
+                string engine = ctx.Request.QueryString["engine"] ?? "", name = ctx.Request.QueryString["name"] ?? "";
+                List<string> found = new List<string>();
+                foreach (Song s in Songs())
+                {
+                    if (modes.ContainsKey(engine) && Array.IndexOf(s.engines, engine) >= 0 && name != "" && (s.name.Contains(name) || s.mid == name))
+                        found.Add("{\"mid\":\"" + s.mid + "\",\"name\":\"" + Program.Json(s.name) + "\",\"artist\":\"" + Program.Json(s.artist) +
+                            "\",\"url\":\"http://" + ctx.Request.Url.Authority + "/page/" + modes[engine] + "/" + s.mid + "\",\"mode\":\"" + modes[engine] + "\"}");
+                }
+                Program.Reply(ctx, "application/json", "[" + string.Join(",", found) + "]");
+                return true;
+            }
+            if (path == "/musicapi/lyric")
+            {
+                string file = Program.DataDir + "lrc" + Path.DirectorySeparatorChar + Path.GetFileName(ctx.Request.QueryString["mid"] ?? "") + ".lrc";
+                Program.Reply(ctx, "text/plain", File.Exists(file) ? File.ReadAllText(file) : "");
+                return true;
+            }
             Match page = Regex.Match(path, "^/page/([^/]+)/([^/]+)$");
             if (page.Success)
             {

@@ -70,6 +70,10 @@ namespace UPassistant.NewCLIB
         public TimeSpan Play(string file)
         {
             _doStop();
+            if (wavePlayer != null)
+                wavePlayer.Dispose();
+            if (reader != null)
+                reader.Dispose();
             reader = new AudioFileReader(file) { Volume = SetVolume };
             wavePlayer = wp.CreatePlayer(App.rqmc.SelectedDeviceNumber);
             wavePlayer.Init(reader);
