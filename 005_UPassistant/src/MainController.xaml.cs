@@ -72,11 +72,14 @@ namespace UPassistant
             // the constructor returns. SendDMToCloud and LoginWindow_logged_event check for that.
             Task.Run(() =>
             {
-                //连接云服务基础设施
+                //连接云服务基础设施 (conf.ini CloudIp, CloudPort)
+                string cloudIp = IniHelper.ReadIniKeys("user", "CloudIp", ThisPath + "conf.ini");
+                int cloudPort;
                 upcsClient = new UpcsClient(new CloudConfig
                 {
-                    sIp = IPAddress.Parse("203.0.113.10"),
-                    heartBeat = "SELVOTIA"
+                    sIp = IPAddress.Parse(cloudIp == "" ? "203.0.113.10" : cloudIp),
+                    heartBeat = "SELVOTIA",
+                    port = int.TryParse(IniHelper.ReadIniKeys("user", "CloudPort", ThisPath + "conf.ini"), out cloudPort) ? cloudPort : 9527
                 });
                 upcsClient.Socket_Disconnected += UpcsClient_Socket_Disconnected;
             });
@@ -459,6 +462,10 @@ namespace UPassistant
             {
                 MessageBox.Show(Application.Current.FindResource("Err_No_accessid").ToString());
                 return;
+            }
+            if (upcsClient != null && !upcsClient.IsConnected)
+            {
+                upcsClient.Connect();
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in server for what the program reaches on the internet and cannot reach here: the music
-// sites (pages and audio files that Downer fetches) and the live site (room API over HTTP, comment
-// server over TCP on the next port). It listens on loopback only, on the port given on its command
+// sites (pages and audio files that Downer fetches, the music search), the live site (room API over
+// HTTP, comment server over TCP on the next port), the sign-in service and the cloud socket (TCP on
+// the port after that). It listens on loopback only, on the port given on its command
 // line, and answers from its data folder (data/ beside the exe) and from what it is sent.
 using System;
 using System.Collections.Specialized;
@@ -22,7 +23,8 @@ namespace StandIn
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             LiveRoom.StartDanmuServer(port + 1);
-            Console.WriteLine("stand-in listening on http://127.0.0.1:" + port + "/, comment server on port " + (port + 1));
+            SignIn.StartCloud(port + 2);
+            Console.WriteLine("stand-in listening on http://127.0.0.1:" + port + "/, comment server on port " + (port + 1) + ", cloud on port " + (port + 2));
             while (true)
             {
                 HttpListenerContext ctx = listener.GetContext();
@@ -35,7 +37,7 @@ namespace StandIn
             try
             {
                 string path = ctx.Request.Url.AbsolutePath;
-                if (!MusicSite.Handle(ctx, path) && !LiveRoom.Handle(ctx, path))
+                if (!MusicSite.Handle(ctx, path) && !LiveRoom.Handle(ctx, path) && !SignIn.Handle(ctx, path))
                     Reply(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
             }
             catch (Exception ex)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -19,6 +20,7 @@ namespace UPassistant.Tests
         public readonly int Port;
         public readonly string Base;
         private readonly Process server;
+        private readonly List<string> printed = new List<string>();
 
         public StandIn()
         {
@@ -28,6 +30,8 @@ namespace UPassistant.Tests
             probe.Stop();
             Base = "http://127.0.0.1:" + Port + "/";
             server = Run(Output("stubs/Server", "Server.exe"), Port.ToString());
+            server.OutputDataReceived += (s, e) => { lock (printed) if (e.Data != null) printed.Add(e.Data); };
+            server.BeginOutputReadLine();
             for (int i = 0; i < 100; i++)
             {
                 try
@@ -38,6 +42,21 @@ namespace UPassistant.Tests
                 catch (WebException) { Thread.Sleep(100); }
             }
             throw new Exception("the stand-in did not start");
+        }
+
+        /// <summary>
+        /// Waits until the stand-in has printed a line that starts with the text; true when it did.
+        /// </summary>
+        public bool Printed(string start, int seconds = 10)
+        {
+            for (int i = 0; i < seconds * 10; i++)
+            {
+                lock (printed)
+                    if (printed.Exists(l => l.StartsWith(start)))
+                        return true;
+                Thread.Sleep(100);
+            }
+            return false;
         }
 
         /// <summary>
