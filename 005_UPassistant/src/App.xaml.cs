@@ -6,6 +6,7 @@ using SelneDex;
 using SelneDex.BiliBili;
 using UPassistant.Models;
 using UPassistant.NewCLIB;
+using UPassistant.UI;
 using UPassistant.ViewModels;
 
 namespace UPassistant
@@ -71,6 +72,8 @@ namespace UPassistant
             DoMC = new MainController();
             egc.Load();
             uic.Load();
+            NewDanMuConfig.getInstance().Load();
+            NewDanMuWindow.Apply();
 
             B_eg.ReceivedDanmu += B_eg_ReceivedDanmu;
 
@@ -92,7 +95,9 @@ namespace UPassistant
                 dmCount++;
             DoMC.AddDMToInterface(info);
             DoMC.SendDMToCloud(info);
-            osd.Dispatcher.Invoke(new Action(() => osd.ShowDM(info.nickname, info.logtext, true)));
+            string shown = UserNameMap.Map(info.nickname);
+            osd.Dispatcher.Invoke(new Action(() => osd.ShowDM(shown, info.logtext, true)));
+            NewDanMuWindow.ShowDM(shown, info.logtext);
             addonsController.SendActionLog(info);
             RQM.ReceiveDanmu(info);
         }
