@@ -51,7 +51,6 @@ namespace UPassistant
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            string conf = AppDomain.CurrentDomain.BaseDirectory + "conf.ini";
             System.IO.Directory.CreateDirectory(mydocdir);
 
             B_eg = new LiveDanmuClient();
@@ -66,9 +65,9 @@ namespace UPassistant
             rqmc.Load();
             musicPlayer.LoadPlugin();
 
-            int mode;
-            int.TryParse(global::IniHelper.ReadIniKeys("user", "DMType", conf), out mode);
-            osd = new danmushow((DMTypeEnum)mode);
+            // The overlay starts with no display: uic.Load gives it the stored mode once its
+            // settings are in.
+            osd = new danmushow(DMTypeEnum.Null);
             DoMC = new MainController();
             egc.Load();
             uic.Load();

@@ -25,6 +25,9 @@ namespace UPassistant.Models
         public override void Save(params string[] Args)
         {
             WriteIniKeys("user", "UseTray", UseTray ? "1" : "0", path + "conf.ini");
+            // Read by EGconfig; no window changes them, so they are kept as they are.
+            WriteIniKeys("user", "AutoLogin", App.NeedAutoLogin ? "1" : "0", path + "conf.ini");
+            WriteIniKeys("user", "AutoCloud", App.NeedAutoCloud ? "1" : "0", path + "conf.ini");
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using UPassistant.ViewModels;
 
 namespace UPassistant.Models
 {
@@ -13,7 +14,8 @@ namespace UPassistant.Models
         public string DMSort = "AB";
 
         /// <summary>
-        /// Reads the overlay settings into App.osd and the grid's clear count into App.DoMC.
+        /// Reads the overlay settings into App.osd, then gives it the stored mode (DMType), and the
+        /// grid's clear count into App.DoMC.
         /// </summary>
         public override void Load()
         {
@@ -24,23 +26,27 @@ namespace UPassistant.Models
             if (int.TryParse(ReadIniKeys("user", "RowsToClear", conf), out n)) App.DoMC.crv = n;
             if (int.TryParse(ReadIniKeys("user", "DMFullRows", conf), out n)) App.osd.tt_row = n;
             if (int.TryParse(ReadIniKeys("user", "FullRowsInput", conf), out n)) App.osd.list_row = n;
-            if (int.TryParse(ReadIniKeys("user", "DMStayTime", conf), out n)) App.osd.SetXSTime(n);
             if (int.TryParse(ReadIniKeys("user", "DBKFontSize", conf), out n)) App.osd._dkbfontsize = n;
             if (double.TryParse(ReadIniKeys("user", "TextOPT", conf), out d)) App.osd.Textopt = d;
             if (double.TryParse(ReadIniKeys("user", "dm_position_x", conf), out d)) App.osd.Left = d;
             if (double.TryParse(ReadIniKeys("user", "dm_position_y", conf), out d)) App.osd.Top = d;
             App.osdShow = ReadIniKeys("user", "dm_show", conf) != "False";
             App.osd.AutoClear = ReadIniKeys("user", "AutoClear", conf) == "1";
+            string colour = ReadIniKeys("user", "FontColour", conf);
+            if (colour != "")
+                App.osd.FontColour = new SolidColorBrush((Color)ColorConverter.ConvertFromString(colour));
+            App.osd.setBgColour(ReadIniKeys("user", "BgColour", conf));
+
+            // The display of the mode is built with the settings above; stay time and font go to it.
+            int.TryParse(ReadIniKeys("user", "DMType", conf), out n);
+            App.osd.cdmml = (DMTypeEnum)n;
+            if (int.TryParse(ReadIniKeys("user", "DMStayTime", conf), out n)) App.osd.SetXSTime(n);
             string font = ReadIniKeys("user", "Font", conf);
             if (font != "")
             {
                 App.osd._dkbfont = font;
                 App.osd.FontFamily = new FontFamily(font);
             }
-            string colour = ReadIniKeys("user", "FontColour", conf);
-            if (colour != "")
-                App.osd.FontColour = new SolidColorBrush((Color)ColorConverter.ConvertFromString(colour));
-            App.osd.setBgColour(ReadIniKeys("user", "BgColour", conf));
         }
 
         /// <summary>
