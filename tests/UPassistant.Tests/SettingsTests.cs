@@ -1,10 +1,12 @@
+using System.IO;
 using UPassistant.Models;
 using Xunit;
 
 namespace UPassistant.Tests
 {
     /// <summary>
-    /// Settings holders of the main program that touch no WPF type, through conf.ini beside the tests.
+    /// Settings holders of the main program that touch no WPF type, through conf.ini beside the
+    /// tests, and the shared helpers they rest on.
     /// </summary>
     public class SettingsTests
     {
@@ -33,6 +35,34 @@ namespace UPassistant.Tests
 
             Assert.Equal(10, config._igfontsize);
             Assert.Equal("微软雅黑", config._igfontstyle);
+        }
+
+        [Fact]
+        public void IniHelper_reads_missing_as_empty_and_keeps_sections_apart()
+        {
+            string path = Path.GetTempFileName();
+            File.Delete(path);
+            Assert.Equal("", IniHelper.ReadIniKeys("user", "room", path));
+
+            IniHelper.WriteIniKeys("user", "room", "123", path);
+            IniHelper.WriteIniKeys("other", "room", "456", path);
+            IniHelper.WriteIniKeys("user", "room", "789", path);
+
+            Assert.Equal("789", IniHelper.ReadIniKeys("user", "room", path));
+            Assert.Equal("456", IniHelper.ReadIniKeys("other", "room", path));
+            Assert.Equal("", IniHelper.ReadIniKeys("user", "font", path));
+            Assert.Equal(4, File.ReadAllLines(path).Length);
+        }
+
+        [Fact]
+        public void LogHelper_tells_a_normal_exit_from_a_crash()
+        {
+            LogHelper.WirteLog("正常启动");
+            Assert.False(LogHelper.diagnoseIsShutdownNormally());
+
+            LogHelper.WirteLog("正常退出");
+            LogHelper.WirteLog("插件加载完成");
+            Assert.True(LogHelper.diagnoseIsShutdownNormally());
         }
     }
 }

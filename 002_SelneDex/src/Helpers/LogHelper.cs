@@ -20,6 +20,8 @@ public static class LogHelper
         {
             File = logFile,
             AppendToFile = true,
+            // Downer.exe beside the main program writes the same file.
+            LockingModel = new FileAppender.MinimalLock(),
             Layout = new PatternLayout("%date [%thread] %-5level - %message%newline%exception")
         };
         appender.ActivateOptions();
