@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using NAudio.CoreAudioApi;
 using NAudio.Wave;
 
@@ -77,11 +78,13 @@ namespace UPassistant.NewCLIB
             reader = new AudioFileReader(file) { Volume = SetVolume };
             wavePlayer = wp.CreatePlayer(App.rqmc.SelectedDeviceNumber);
             wavePlayer.Init(reader);
-            wavePlayer.PlaybackStopped += (s, e) =>
+            // Handed on from a pool thread: some outputs raise it on their playing thread, which
+            // Stop waits for.
+            wavePlayer.PlaybackStopped += (s, e) => ThreadPool.QueueUserWorkItem(_ =>
             {
                 if (PlaybackStopped != null)
                     PlaybackStopped(this, e);
-            };
+            });
             wavePlayer.Play();
             return reader.TotalTime;
         }
